@@ -1,4 +1,4 @@
-// Stands in for the ABP Framework (Volo.Abp.*), which the package registry here does not serve.
+// Stands in for the ABP Framework packages (Volo.Abp.*) that the package registry here does not serve: all but Volo.Abp.Core.
 namespace Volo.Abp.Application.Services
 {
     public interface IApplicationService;

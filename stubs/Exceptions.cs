@@ -1,17 +1,4 @@
-// Stands in for the ABP Framework (Volo.Abp.*), which the package registry here does not serve.
-using Microsoft.Extensions.Logging;
-
-namespace Volo.Abp
-{
-    /// An error the caller can act on, named by its code.
-    public class BusinessException(string? code = null, LogLevel logLevel = LogLevel.Warning) : Exception(code)
-    {
-        public string? Code { get; } = code;
-
-        public LogLevel LogLevel { get; } = logLevel;
-    }
-}
-
+// Stands in for the ABP Framework packages (Volo.Abp.*) that the package registry here does not serve: all but Volo.Abp.Core.
 namespace Volo.Abp.Authorization
 {
     public class AbpAuthorizationException : Exception;

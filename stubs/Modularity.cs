@@ -1,15 +1,4 @@
-// Stands in for the ABP Framework (Volo.Abp.*), which the package registry here does not serve.
-namespace Volo.Abp.Modularity
-{
-    public abstract class AbpModule;
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public class DependsOnAttribute(params Type[] dependedTypes) : Attribute
-    {
-        public Type[] DependedTypes { get; } = dependedTypes;
-    }
-}
-
+// Stands in for the ABP Framework packages (Volo.Abp.*) that the package registry here does not serve: all but Volo.Abp.Core.
 namespace Volo.Abp.Authorization
 {
     public class AbpAuthorizationAbstractionsModule : Modularity.AbpModule;
