@@ -1,4 +1,5 @@
 using Volo.Abp.Features;
+using Volo.Abp.Localization;
 using Volo.Abp.Validation.StringValues;
 using Welrivel.Fingate.Modules;
 
@@ -10,7 +11,7 @@ public static class FinGateModuleFeatures
     public const string ModuleProperty = "FinGate.Module";
     public const string ModuleVersionProperty = "FinGate.ModuleVersion";
     public static FeatureDefinition AddModuleFeature(this FeatureGroupDefinition group, string module,
-        Volo.Abp.Localization.ILocalizableString? displayName = null, Version? version = null)
+        ILocalizableString? displayName = null, Version? version = null)
     {
         var feature = group.AddFeature(Enabled(module), "false", displayName,
                 isVisibleToClients: true, valueType: new ToggleStringValueType())
@@ -20,7 +21,7 @@ public static class FinGateModuleFeatures
     }
 
     public static FeatureDefinition AddModuleFeature(this FeatureGroupDefinition group, FinGateModuleDescriptor module,
-        Volo.Abp.Localization.ILocalizableString? displayName = null) =>
+        ILocalizableString? displayName = null) =>
         group.AddModuleFeature(module.Name, displayName, module.ContractsVersion);
     public static string Enabled(string module) => $"{module}.Enabled";
 }
