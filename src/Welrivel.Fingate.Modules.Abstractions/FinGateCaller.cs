@@ -1,6 +1,7 @@
 using System;
 using System.Security.Claims;
 using Volo.Abp.Security.Claims;
+using Welrivel.Fingate.Modules.Tokens;
 
 namespace Welrivel.Fingate.Modules;
 
@@ -17,7 +18,7 @@ public static class FinGateCaller
             : null;
 
     public static Guid? IntegrationId(ClaimsPrincipal? principal) =>
-        principal?.FindFirst(SubjectTypeClaim)?.Value == "integration" &&
+        principal?.FindFirst(SubjectTypeClaim)?.Value == FinGateModuleTokens.SubjectTypes.Integration &&
         Guid.TryParseExact(principal.FindFirst(AbpClaimTypes.ClientId)?.Value, "D", out var id)
             ? id
             : null;

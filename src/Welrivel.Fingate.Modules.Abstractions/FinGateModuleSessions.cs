@@ -18,37 +18,37 @@ public static partial class FinGateModuleSessions
     {
         module = sessionId = "";
         if (!IsPath(path)) return false;
-        var s = path.Split('/');
-        if (s.Length < 7 || !s[3].Equals("v1", StringComparison.OrdinalIgnoreCase) || !s[5].Equals("sessions", StringComparison.OrdinalIgnoreCase) || !Identifier().IsMatch(s[6])) return false;
-        module = s[4];
-        sessionId = s[6];
+        var segments = path.Split('/');
+        if (segments.Length < 7 || !segments[3].Equals("v1", StringComparison.OrdinalIgnoreCase) || !segments[5].Equals("sessions", StringComparison.OrdinalIgnoreCase) || !Identifier().IsMatch(segments[6])) return false;
+        module = segments[4];
+        sessionId = segments[6];
         return true;
     }
 }
 public sealed record FinGateModuleSession(string Module, string Id, Guid TenantId, long Version, string Scope, string TokenId, long ExpiresAt)
 {
     public bool HasScope(string required) => FinGateModuleSessions.ScopeName().IsMatch(required) && Scope.Split(' ').Contains(required, StringComparer.Ordinal);
-    public bool IsValid => !string.IsNullOrWhiteSpace(Module) && FinGateModuleSessions.Identifier().IsMatch(Id) && TenantId != Guid.Empty && Version >= 0 && Scope is { Length: > 0 and <= 1024 } && Scope.Split(' ') is { Length: <= 16 } s && s.All(x => FinGateModuleSessions.ScopeName().IsMatch(x)) && s.Distinct(StringComparer.Ordinal).Count() == s.Length && FinGateModuleSessions.Identifier().IsMatch(TokenId) && ExpiresAt > 0;
+    public bool IsValid => !string.IsNullOrWhiteSpace(Module) && FinGateModuleSessions.Identifier().IsMatch(Id) && TenantId != Guid.Empty && Version >= 0 && Scope is { Length: > 0 and <= 1024 } && Scope.Split(' ') is { Length: <= 16 } scopes && scopes.All(x => FinGateModuleSessions.ScopeName().IsMatch(x)) && scopes.Distinct(StringComparer.Ordinal).Count() == scopes.Length && FinGateModuleSessions.Identifier().IsMatch(TokenId) && ExpiresAt > 0;
     public void AddClaims(ClaimsIdentity identity)
     {
-        const string p = FinGateModuleSessions.ContextClaim;
-        identity.AddClaim(new(p + "module", Module));
-        identity.AddClaim(new(p + "id", Id));
-        identity.AddClaim(new(p + "version", Version.ToString(CultureInfo.InvariantCulture)));
-        identity.AddClaim(new(p + "scope", Scope));
-        identity.AddClaim(new(p + "jti", TokenId));
-        identity.AddClaim(new(p + "exp", ExpiresAt.ToString(CultureInfo.InvariantCulture)));
+        const string prefix = FinGateModuleSessions.ContextClaim;
+        identity.AddClaim(new(prefix + "module", Module));
+        identity.AddClaim(new(prefix + "id", Id));
+        identity.AddClaim(new(prefix + "version", Version.ToString(CultureInfo.InvariantCulture)));
+        identity.AddClaim(new(prefix + "scope", Scope));
+        identity.AddClaim(new(prefix + "jti", TokenId));
+        identity.AddClaim(new(prefix + "exp", ExpiresAt.ToString(CultureInfo.InvariantCulture)));
     }
     public static FinGateModuleSession? Find(ClaimsPrincipal? principal)
     {
-        const string p = FinGateModuleSessions.ContextClaim;
-        if (principal?.Identity?.IsAuthenticated != true || principal.FindFirst("fingate.subject_type")?.Value != FinGateModuleSessions.SubjectType) return null;
+        const string prefix = FinGateModuleSessions.ContextClaim;
+        if (principal?.Identity?.IsAuthenticated != true || principal.FindFirst(FinGateCaller.SubjectTypeClaim)?.Value != FinGateModuleSessions.SubjectType) return null;
         var tenant = principal.FindFirst(AbpClaimTypes.TenantId)?.Value;
-        var version = V("version"); var expires = V("exp");
+        var version = ClaimValue("version"); var expires = ClaimValue("exp");
         if (!Guid.TryParse(tenant, out var tenantId) || !long.TryParse(version, NumberStyles.None, CultureInfo.InvariantCulture, out var parsedVersion) || !long.TryParse(expires, NumberStyles.None, CultureInfo.InvariantCulture, out var parsedExpires)) return null;
-        var value = new FinGateModuleSession(V("module") ?? "", V("id") ?? "", tenantId, parsedVersion, V("scope") ?? "", V("jti") ?? "", parsedExpires);
+        var value = new FinGateModuleSession(ClaimValue("module") ?? "", ClaimValue("id") ?? "", tenantId, parsedVersion, ClaimValue("scope") ?? "", ClaimValue("jti") ?? "", parsedExpires);
         return value.IsValid ? value : null;
-        string? V(string key) => principal.FindFirst(p + key)?.Value;
+        string? ClaimValue(string key) => principal.FindFirst(prefix + key)?.Value;
     }
     public static FinGateModuleSession Require(ClaimsPrincipal? principal) => Find(principal) ?? throw new AbpAuthorizationException();
 }
